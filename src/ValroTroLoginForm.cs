@@ -57,7 +57,7 @@ namespace DorsaZa
                     g.FillRectangle(b, gr);
             };
 
-            Panel title = new Panel { Location = new Point(0, 0), Size = new Size(420, 44), BackColor = ModernUi.Bg };
+            Panel title = new Panel { Location = new Point(0, 3), Size = new Size(420, 44), BackColor = ModernUi.Bg };
             // Hands the form and the title panel to ModernUi.EnableDrag, since a borderless form
             // has no caption to move it by.
             ModernUi.EnableDrag(this, title);
