@@ -142,9 +142,9 @@ namespace DorsaZa
                 Font = new Font("맑은 고딕", 10f),
                 UseSystemPasswordChar = true
             };
-            // Enter in the password box calls the same handler as the button; the
-            // KeyPressEventArgs passes as EventArgs, which the handler ignores.
-            txtPassword.KeyPress += (s, e) => { if (e.KeyChar == (char)Keys.Enter) BtnLogin_Click(s, e); };
+            // Enter in the password box calls the same handler as the button, and like the button
+            // only while it is enabled; the KeyPressEventArgs passes as EventArgs, which the handler ignores.
+            txtPassword.KeyPress += (s, e) => { if (e.KeyChar == (char)Keys.Enter && btnLogin.Enabled) BtnLogin_Click(s, e); };
             card.Controls.Add(txtPassword);
 
             btnLogin = new Button
@@ -253,11 +253,11 @@ namespace DorsaZa
                 this.Hide();
 
                 // 메인 닫힐 때 로그아웃
-                mainForm.FormClosed += (s, args) =>
+                mainForm.FormClosed += async (s, args) =>
                 {
-                    // The sign-out task is discarded without awaiting, and Application.Exit runs
-                    // right after starting it.
-                    _ = AppConfig.LogoutAsync();
+                    // Application.Exit waits for the sign-out request; a failed sign-out is ignored.
+                    try { await AppConfig.LogoutAsync(); }
+                    catch { }
                     Application.Exit();
                 };
             }

@@ -4,6 +4,7 @@
  */
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
@@ -123,6 +124,50 @@ namespace DorsaZa.Tests
             }
             finally
             {
+                serverUrl.SetValue(null, saved);
+            }
+        }
+
+        [Fact]
+        public void EnterWhileLoggingInStartsNoSecondLogin()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            FieldInfo serverUrl = typeof(AppConfig).GetField("serverUrl", Private);
+            object saved = serverUrl.GetValue(null);
+            serverUrl.SetValue(null, "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/");
+            try
+            {
+                OnUiThread(() =>
+                {
+                    using (ValroTroLoginForm form = new ValroTroLoginForm())
+                    {
+                        form.Show();
+                        TextBox txtPassword = Field<TextBox>(form, "txtPassword");
+                        Field<TextBox>(form, "txtUsername").Text = "01012345678";
+                        txtPassword.Text = "pw";
+                        MethodInfo keyPress = typeof(Control).GetMethod("OnKeyPress", Private);
+                        keyPress.Invoke(txtPassword, new object[] { new KeyPressEventArgs('\r') });
+                        keyPress.Invoke(txtPassword, new object[] { new KeyPressEventArgs('\r') });
+
+                        List<TcpClient> logins = new List<TcpClient>();
+                        Stopwatch clock = Stopwatch.StartNew();
+                        while (clock.Elapsed < TimeSpan.FromSeconds(2))
+                        {
+                            Application.DoEvents();
+                            if (listener.Pending()) logins.Add(listener.AcceptTcpClient());
+                        }
+                        logins.ForEach(c => c.Close());
+                        Button btnLogin = Field<Button>(form, "btnLogin");
+                        while (!btnLogin.Enabled && clock.Elapsed < TimeSpan.FromSeconds(20))
+                            Application.DoEvents();
+                        Assert.Single(logins);
+                    }
+                });
+            }
+            finally
+            {
+                listener.Stop();
                 serverUrl.SetValue(null, saved);
             }
         }
