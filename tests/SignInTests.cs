@@ -89,16 +89,12 @@ namespace DorsaZa.Tests
             Assert.Null(AppConfig.CurrentUserId);
         }
 
-        [Fact]
-        public void LoginWithServerDownShowsNetworkError()
+        // Runs the test on a shown sign-in window with both boxes filled, signing in at 127.0.0.1:port.
+        private static void OnLoginFormWithServerAt(int port, Action<ValroTroLoginForm> test)
         {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
             FieldInfo serverUrl = typeof(AppConfig).GetField("serverUrl", Private);
             object saved = serverUrl.GetValue(null);
-            serverUrl.SetValue(null, "http://127.0.0.1:" + closedPort + "/");
+            serverUrl.SetValue(null, "http://127.0.0.1:" + port + "/");
             try
             {
                 OnUiThread(() =>
@@ -108,17 +104,7 @@ namespace DorsaZa.Tests
                         form.Show();
                         Field<TextBox>(form, "txtUsername").Text = "01012345678";
                         Field<TextBox>(form, "txtPassword").Text = "pw";
-                        Button btnLogin = Field<Button>(form, "btnLogin");
-                        Label lblStatus = Field<Label>(form, "lblStatus");
-                        btnLogin.PerformClick();
-                        Assert.Equal("로그인 중...", lblStatus.Text);
-                        Assert.False(btnLogin.Enabled);
-
-                        Stopwatch clock = Stopwatch.StartNew();
-                        while (!btnLogin.Enabled && clock.Elapsed < TimeSpan.FromSeconds(20))
-                            Application.DoEvents();
-                        Assert.Equal("서버에 연결할 수 없습니다. 네트워크를 확인하세요.", lblStatus.Text);
-                        Assert.True(btnLogin.Enabled);
+                        test(form);
                     }
                 });
             }
@@ -128,47 +114,63 @@ namespace DorsaZa.Tests
             }
         }
 
+        private static void WaitForLoginToEnd(Button btnLogin)
+        {
+            Stopwatch clock = Stopwatch.StartNew();
+            while (!btnLogin.Enabled && clock.Elapsed < TimeSpan.FromSeconds(20))
+                Application.DoEvents();
+        }
+
+        [Fact]
+        public void LoginWithServerDownShowsNetworkError()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            OnLoginFormWithServerAt(closedPort, form =>
+            {
+                Button btnLogin = Field<Button>(form, "btnLogin");
+                Label lblStatus = Field<Label>(form, "lblStatus");
+                btnLogin.PerformClick();
+                Assert.Equal("로그인 중...", lblStatus.Text);
+                Assert.False(btnLogin.Enabled);
+
+                WaitForLoginToEnd(btnLogin);
+                Assert.Equal("서버에 연결할 수 없습니다. 네트워크를 확인하세요.", lblStatus.Text);
+                Assert.True(btnLogin.Enabled);
+            });
+        }
+
         [Fact]
         public void EnterWhileLoggingInStartsNoSecondLogin()
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            FieldInfo serverUrl = typeof(AppConfig).GetField("serverUrl", Private);
-            object saved = serverUrl.GetValue(null);
-            serverUrl.SetValue(null, "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/");
             try
             {
-                OnUiThread(() =>
+                OnLoginFormWithServerAt(((IPEndPoint)listener.LocalEndpoint).Port, form =>
                 {
-                    using (ValroTroLoginForm form = new ValroTroLoginForm())
-                    {
-                        form.Show();
-                        TextBox txtPassword = Field<TextBox>(form, "txtPassword");
-                        Field<TextBox>(form, "txtUsername").Text = "01012345678";
-                        txtPassword.Text = "pw";
-                        MethodInfo keyPress = typeof(Control).GetMethod("OnKeyPress", Private);
-                        keyPress.Invoke(txtPassword, new object[] { new KeyPressEventArgs('\r') });
-                        keyPress.Invoke(txtPassword, new object[] { new KeyPressEventArgs('\r') });
+                    TextBox txtPassword = Field<TextBox>(form, "txtPassword");
+                    MethodInfo keyPress = typeof(Control).GetMethod("OnKeyPress", Private);
+                    keyPress.Invoke(txtPassword, new object[] { new KeyPressEventArgs('\r') });
+                    keyPress.Invoke(txtPassword, new object[] { new KeyPressEventArgs('\r') });
 
-                        List<TcpClient> logins = new List<TcpClient>();
-                        Stopwatch clock = Stopwatch.StartNew();
-                        while (clock.Elapsed < TimeSpan.FromSeconds(2))
-                        {
-                            Application.DoEvents();
-                            if (listener.Pending()) logins.Add(listener.AcceptTcpClient());
-                        }
-                        logins.ForEach(c => c.Close());
-                        Button btnLogin = Field<Button>(form, "btnLogin");
-                        while (!btnLogin.Enabled && clock.Elapsed < TimeSpan.FromSeconds(20))
-                            Application.DoEvents();
-                        Assert.Single(logins);
+                    List<TcpClient> logins = new List<TcpClient>();
+                    Stopwatch clock = Stopwatch.StartNew();
+                    while (clock.Elapsed < TimeSpan.FromSeconds(2))
+                    {
+                        Application.DoEvents();
+                        if (listener.Pending()) logins.Add(listener.AcceptTcpClient());
                     }
+                    logins.ForEach(c => c.Close());
+                    WaitForLoginToEnd(Field<Button>(form, "btnLogin"));
+                    Assert.Single(logins);
                 });
             }
             finally
             {
                 listener.Stop();
-                serverUrl.SetValue(null, saved);
             }
         }
 
